@@ -33,8 +33,10 @@ public static class MauiProgram
     .UseSkiaSharp(true)
     .ConfigureMauiHandlers(config =>
             {
+#if ANDROID
                 // AdControlView is rendered by the Android ad view handler.
                 config.AddHandler<AdControlView, Maui.Platforms.Android.Handlers.AdViewHandler>();
+#endif
             })
     .UsePrism(new DryIocContainerExtension(), prism => prism.RegisterTypes(container =>
     {
@@ -65,7 +67,7 @@ public static class MauiProgram
         var httpPipeline = new HttpPipeline(new HttpClientTransport(handler), null, null);
 
         // A single REST client instance is shared by every resolve of IAntenasApiRestClient.
-        var restClient = new AntenasApiRestClient(clientDiagnostics, httpPipeline, new Uri("https://api.example"));
+        var restClient = new AntenasApiRestClient(clientDiagnostics, httpPipeline, new Uri(Constantes.Servidor("https://api.example")));
         container.RegisterInstance<IAntenasApiRestClient>(restClient);
 
     })

@@ -1,4 +1,5 @@
 using Antenas.Forms.Interfaces;
+using Antenas.Maui;
 using Antenas.Maui.ApiClient.Models;
 using MonkeyCache.FileStore;
 using System;
@@ -17,7 +18,7 @@ namespace Antenas.Forms.Services
 
         public async Task<List<AntenaDistancia>> ListarAntenasTest(string pais, int origen, double lat, double lon)
         {
-            string server = "https://antenas-api.example";
+            string server = Constantes.Servidor("https://antenas-api.example");
 
             // Coordinates are formatted with the invariant culture so the decimal separator is
             // always a dot; under a culture such as Spanish a comma would corrupt the query

@@ -257,7 +257,7 @@ public class DataService: IDataService, Prism.Navigation.IInitialize
                         // reaches 1 when logos are already present or fail to download.
                         cnt++;
 
-                        var url = "https://antenas-api.example/Images/Logos/" + mm.Logo;
+                        var url = Constantes.Servidor("https://antenas-api.example") + "/Images/Logos/" + mm.Logo;
                         var outFile = Path.GetFullPath(Path.Combine(cacheDir, mm.Logo));
 
                         // Logo names come from the data. Combining one that holds ".." or a rooted

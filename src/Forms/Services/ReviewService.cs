@@ -29,9 +29,8 @@ public class ReviewService : IReviewService
             return;
         }
 
-        // On first run no date is stored, so the first prompt is due 7 days later. Nothing is
-        // saved until a prompt happens, though, so the 7 days keep moving forward from each call
-        // until one fires.
+        // On first run no date is stored, so the first prompt is due 7 days later, and that date
+        // is saved so that the prompt fires once it has passed.
         var nextRate = DateTime.MinValue;
 
         if (Preferences.ContainsKey(AppRateKey))
@@ -41,6 +40,7 @@ public class ReviewService : IReviewService
         else
         {
             nextRate = DateTime.Now.Add(TimeSpan.FromDays(7));
+            Preferences.Set(AppRateKey, nextRate);
         }
 
         var needRate = nextRate < DateTime.Now;

@@ -61,6 +61,7 @@ namespace Antenas.Maui.ApiClient.Models
         /// <param name="distancia"></param>
         /// <param name="brand"></param>
         /// <param name="operator"></param>
+        [JsonConstructor]
         public AntenaDistancia(int? id, AntenaDistanciaOrigen? origen, double? latitud, double? longitud, string titulo, string descripcion, int? mccMncId, int? area, long? cell, int? distancia, string brand, string @operator)
         {
             Id = id;

@@ -1,0 +1,6 @@
+namespace Antenas.Forms.Models
+{
+    public record UpdateUIMessage
+    {
+    }
+}

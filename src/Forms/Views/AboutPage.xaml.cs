@@ -1,0 +1,10 @@
+namespace Antenas.Forms.Views
+{
+    public partial class AboutPage : ContentPage
+    {
+        public AboutPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

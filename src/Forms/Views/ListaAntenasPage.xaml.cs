@@ -1,0 +1,10 @@
+namespace Antenas.Forms.Views
+{
+    public partial class ListaAntenasPage : ContentPage
+    {
+        public ListaAntenasPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
