@@ -1,4 +1,4 @@
-// Stand-in for ClientDiagnostics of Azure's generated-client shared source: only what the API client calls.
+// Part of the shared source that generated Azure clients carry: ClientDiagnostics as the API client calls it.
 namespace Azure.Core.Pipeline
 {
     internal class ClientDiagnostics

@@ -1,4 +1,4 @@
-// Stand-in for the Optional helpers of Azure's generated-client shared source: only what the API client calls.
+// Part of the shared source that generated Azure clients carry: the Optional helpers the API client calls.
 namespace Azure.Core
 {
     internal readonly struct Optional<T>

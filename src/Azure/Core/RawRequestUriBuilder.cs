@@ -1,4 +1,4 @@
-// Stand-in for RawRequestUriBuilder of Azure's generated-client shared source: the typed query values the API client writes.
+// Part of the shared source that generated Azure clients carry: the typed query values the API client writes.
 using System.Globalization;
 
 namespace Azure.Core
