@@ -18,7 +18,10 @@ namespace Antenas.Host;
 public sealed class AntenasHost : IDisposable
 {
     readonly UiThread _ui = new();
-    readonly LineWriter _out = new(Console.Out);
+    readonly TextWriter _console = Console.Out;
+    // Writes straight to the standard output stream: the console's own writer takes Console.Out's lock while writing,
+    // so going through it from inside this writer could deadlock with another thread that writes to it.
+    readonly LineWriter _out = new(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
     readonly HashSet<Page> _watched = new();
 
     public MauiApp App { get; private set; }
@@ -63,7 +66,7 @@ public sealed class AntenasHost : IDisposable
         var ticker = context.Services.GetRequiredService<IAnimationManager>().Ticker;
         var fire = ticker.Fire;
         ticker.Fire = () => _ui.Dispatch(fire);
-        Window = (Window)app.CreateWindow(new ActivationState(new MauiContext(App.Services)));
+        Window = (Window)app.CreateWindow(new ActivationState(context));
         // The window's alert manager (an internal IAlertManager) answers through AlertPrinter.
         var alerts = DispatchProxy.Create(typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManager"), typeof(AlertPrinter));
         typeof(Window).GetProperty("AlertManager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Window, alerts);
@@ -119,7 +122,7 @@ public sealed class AntenasHost : IDisposable
     {
         _ui.Stop();
         App?.Dispose();
-        Console.SetOut(_out.Inner);
+        Console.SetOut(_console);
     }
 }
 
@@ -128,7 +131,6 @@ sealed class LineWriter(TextWriter inner) : TextWriter
 {
     readonly List<string> _lines = new();
     readonly StringBuilder _line = new();
-    public TextWriter Inner => inner;
     public override Encoding Encoding => inner.Encoding;
     public string[] Lines { get { lock (_lines) return _lines.ToArray(); } }
 

@@ -87,7 +87,8 @@ public class MapaTests
         await Pines(host, mapa, await Mover(host, mapa, -33.45, -70.66, 13));
 
         await host.RunAsync(() => { vm.PreferenciasCommand.Execute(null); });
-        var popup = await host.RunAsync(() => (Popup)((ContentPage)host.CurrentPage).Content);
+        await host.Esperar(() => host.CurrentPage is ContentPage { Content: Popup });
+        var popup = (Popup)((ContentPage)host.CurrentPage).Content;
         var preferencias = (PreferenciasPageViewModel)popup.BindingContext;
         await host.RunAsync(() =>
         {
