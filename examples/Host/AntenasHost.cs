@@ -108,16 +108,6 @@ public sealed class AntenasHost : IDisposable
         return done.Task;
     }
 
-    public async Task<string> WaitForLineAsync(string text, int timeoutMs = 10000)
-    {
-        for (var waited = 0; ; waited += 50)
-        {
-            if (Lines.FirstOrDefault(l => l.Contains(text)) is { } line) return line;
-            if (waited >= timeoutMs) throw new TimeoutException($"No line with «{text}»");
-            await Task.Delay(50);
-        }
-    }
-
     public void Dispose()
     {
         _ui.Stop();
