@@ -1,10 +1,12 @@
-using System.Net;
 using System.Text.Json;
 using Antenas.Forms.Interfaces;
 using Antenas.Forms.Services;
 using Antenas.Maui.ApiClient.Models;
 using AntenasData = AntenasApi.AntenasData;
 using Azure;
+using Azure.Core;
+using Azure.Core.Pipeline;
+using Antenas.Maui.ApiClient;
 using MonkeyCache.FileStore;
 using Prism.Navigation;
 
@@ -91,6 +93,13 @@ public class DatosTests
         await viejo.Inicializar(null, false);
         Assert.Equal(4, viejo.GetPaises().Count);
         Assert.False(Barrel.Current.IsExpired("paises"));
+
+        // A failed online load leaves the expired cache as it is, so the next start asks again.
+        Barrel.Current.Add("paises", [new Pais("XX", "X", 0, 0)], TimeSpan.FromSeconds(-1), json);
+        using var servidor = Entorno.Responder([1, 2, 3]);
+        var sinDatos = new DataService(new AntenasApiRestClient(new ClientDiagnostics(new DataService.MyClientOptions()), new HttpPipeline(new HttpClientTransport()), new Uri(servidor.Direccion())));
+        await sinDatos.Inicializar(null, false);
+        Assert.True(Barrel.Current.IsExpired("paises"));
     }
 
     [Fact]
@@ -115,26 +124,14 @@ public class DatosTests
     [Fact]
     public async Task UnLogoFueraDeLaCarpetaNoSeEscribe()
     {
-        using var servidor = new HttpListener();
-        var url = $"http://127.0.0.1:{Random.Shared.Next(20000, 60000)}/";
-        servidor.Prefixes.Add(url);
-        servidor.Start();
-        _ = Task.Run(async () =>
-        {
-            while (servidor.IsListening)
-            {
-                var c = await servidor.GetContextAsync();
-                c.Response.OutputStream.Write([1, 2, 3]);
-                c.Response.Close();
-            }
-        });
+        using var servidor = Entorno.Responder([1, 2, 3]);
 
         using var host = Entorno.Iniciar();
         Barrel.Current.Add("mccmnc", [new MccMnc { CountryCode = "CL", Logo = "../fuera.png" }, new MccMnc { CountryCode = "CL", Logo = "dentro.png" }],
             TimeSpan.FromDays(1), DataServiceSourceGenerationContext.Default.IReadOnlyListMccMnc);
         var datos = new DataService(host.Servicio<IAntenasApiRestClient>());
         datos.Initialize(new NavigationParameters());
-        Environment.SetEnvironmentVariable("ANTENAS_API", url.TrimEnd('/'));
+        Environment.SetEnvironmentVariable("ANTENAS_API", servidor.Direccion());
         try
         {
             await datos.DescargarLogos(null, false);

@@ -1,3 +1,4 @@
+using System.Net;
 using Antenas.Host;
 using AntenasApi;
 using Microsoft.AspNetCore.Builder;
@@ -37,6 +38,26 @@ static class Entorno
         Environment.SetEnvironmentVariable("ANTENAS_GPS", gps);
         return AntenasHost.Start(dir ?? NuevaCarpeta(introVista));
     }
+
+    // A server on a free loopback port that answers every request with the same bytes.
+    public static HttpListener Responder(byte[] cuerpo)
+    {
+        var servidor = new HttpListener();
+        servidor.Prefixes.Add($"http://127.0.0.1:{Random.Shared.Next(20000, 60000)}/");
+        servidor.Start();
+        _ = Task.Run(async () =>
+        {
+            while (servidor.IsListening)
+            {
+                var c = await servidor.GetContextAsync();
+                c.Response.OutputStream.Write(cuerpo);
+                c.Response.Close();
+            }
+        });
+        return servidor;
+    }
+
+    public static string Direccion(this HttpListener servidor) => servidor.Prefixes.First().TrimEnd('/');
 
     public static T Servicio<T>(this AntenasHost host) where T : notnull =>
         (T)host.App.Services.GetService(typeof(T))!;

@@ -5,6 +5,7 @@ using Antenas.Forms.Views;
 using Antenas.Host;
 using AntenasApi;
 using CommunityToolkit.Maui.Views;
+using CommunityToolkit.Mvvm.Messaging;
 using Mapsui;
 using Mapsui.Extensions;
 using Mapsui.Projections;
@@ -64,8 +65,16 @@ public class MapaTests
     public async Task BuscarUnOperadorFiltraElMapaYBorrarLoQuita()
     {
         using var host = Entorno.Iniciar(gps: Gps, introVista: true);
-        var (_, vm, mapa) = await Mapa(host);
+        var (page, vm, mapa) = await Mapa(host);
         var visibles = await Mover(host, mapa, -33.45, -70.66, 12);
+
+        // The bar slides back to its own layout place, wherever that is.
+        var barra = page.FindByName<SearchBar>("searchBar");
+        await host.Esperar(() => !barra.InputTransparent && !barra.AnimationIsRunning("TranslateToAsync"));
+        await host.RunAsync(() => { barra.InputTransparent = true; ((IView)barra).Arrange(new Rect(10, 40, 300, 50)); });
+        WeakReferenceMessenger.Default.Send(new Antenas.Forms.Models.MostrarFiltroMessage());
+        await host.Esperar(() => !barra.InputTransparent && !barra.AnimationIsRunning("TranslateToAsync"));
+        Assert.Equal((10d, 40d, 0d, 0d), (barra.X, barra.Y, barra.TranslationX, barra.TranslationY));
 
         await host.RunAsync(() => vm.Filtrar("entel"));
         var entel = Assert.Single(vm.ResultadosBusqueda).MccMnc;

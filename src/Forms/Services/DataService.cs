@@ -111,7 +111,8 @@ public class DataService: IDataService, Prism.Navigation.IInitialize
                 {
                     // Only RequestFailedException and HttpRequestException are retried. Up to 5
                     // retries wait 2, 4, 8, 16 and 32 s, about 62 s in all before the last error
-                    // reaches the catch below.
+                    // reaches the catch below. Only a loaded list is cached; after a failed or empty
+                    // load the cache keeps its expiry, so the next start asks again.
                     var response = await retryPolicy.ExecuteAsync(() => _client.PaisesAsync());
 
                     IReadOnlyList<Pais>? paises = response.Value;
@@ -119,6 +120,7 @@ public class DataService: IDataService, Prism.Navigation.IInitialize
                     if (paises != null && paises.Count > 0)
                     {
                         _paises = paises;
+                        Barrel.Current.Add(KEY_PAIS, _paises, Constantes.DURACION_CACHE, DataServiceSourceGenerationContext.Default.IReadOnlyListPais);
                     }
                 }
                 catch (Exception)
@@ -126,10 +128,6 @@ public class DataService: IDataService, Prism.Navigation.IInitialize
                     // si no se puede cargar online, se utiliza la cache existente
                     // si no existe cache, no es posible operar.
                 }
-
-                // This stores whatever list is in memory. After a failed or empty online load that
-                // is the previous list, and its expiry starts over.
-                Barrel.Current.Add(KEY_PAIS, _paises, Constantes.DURACION_CACHE, DataServiceSourceGenerationContext.Default.IReadOnlyListPais);
 
                 progreso?.Invoke(0.5f);
             }
@@ -145,6 +143,7 @@ public class DataService: IDataService, Prism.Navigation.IInitialize
                     if (signals != null && signals.Count > 0)
                     {
                         _mccMnc = signals;
+                        Barrel.Current.Add(KEY_MCCMNC, _mccMnc, Constantes.DURACION_CACHE, DataServiceSourceGenerationContext.Default.IReadOnlyListMccMnc);
                     }
                 }
                 catch (Exception)
@@ -152,8 +151,6 @@ public class DataService: IDataService, Prism.Navigation.IInitialize
                     // si no se puede cargar online, se utiliza la cache existente
                     // si no existe cache, no es posible operar.
                 }
-
-                Barrel.Current.Add(KEY_MCCMNC, _mccMnc, Constantes.DURACION_CACHE, DataServiceSourceGenerationContext.Default.IReadOnlyListMccMnc);
 
                 progreso?.Invoke(1f);
             }
@@ -217,7 +214,7 @@ public class DataService: IDataService, Prism.Navigation.IInitialize
         {
             _descargandoLogos = true;
 
-            var client = new HttpClient();
+            using var client = new HttpClient();
 
             var cacheDir = Path.Combine(FileSystem.CacheDirectory, LOGOS_DIR);
 

@@ -174,13 +174,12 @@ namespace Antenas.Forms.Views
                     // s, and this only happens once.
                     if (searchBar?.InputTransparent ?? false)
                     {
-                        var offset = searchBar.Y;
                         var searchCallOut = searchBar.Height;
 
-                        await searchBar.TranslateTo(searchBar.X, offset - searchCallOut, 0);
+                        await searchBar.TranslateTo(0, -searchCallOut, 0);
                         searchBar.InputTransparent = false;
                         searchBar.Opacity = 1;
-                        await searchBar.TranslateTo(searchBar.X, offset, 1500, Easing.SinInOut);
+                        await searchBar.TranslateTo(0, 0, 1500, Easing.SinInOut);
                     }
                 });
             });
@@ -466,7 +465,8 @@ namespace Antenas.Forms.Views
 
         /// <summary>
         /// Loaded logos are scaled down to the inner 60 % of the icon (76×76 from 128). Only the
-        /// lookup reads the logos dictionary; resized bitmaps are not added to it.
+        /// lookup reads the logos dictionary; resized bitmaps are not added to it, and GetPin
+        /// disposes each one once drawn.
         /// </summary>
         private SKBitmap? GetBitmapLogo(string logo)
         {
@@ -502,14 +502,14 @@ namespace Antenas.Forms.Views
                     return pins[(mcc, mnc)];
                 }
                 var logo = _vm.GetLogo(mcc, mnc);
-                var logoBitmap = new SKBitmap(logoInfo);
+                using var logoBitmap = new SKBitmap(logoInfo);
                 using var c = new SKCanvas(logoBitmap);
                 using var paint = new SKPaint() { IsAntialias = true };
                 c.DrawBitmap(iconoAntena, 0, 0, paint);
 
                 if (logo is not null)
                 {
-                    var logoImage = GetBitmapLogo(logo);
+                    using var logoImage = GetBitmapLogo(logo);
                     if (logoImage is not null)
                     {
                         // The clip limits the white fill and the logo to a circle just inside the

@@ -14,6 +14,7 @@ public class AdViewHandler : ViewHandler<AdControlView, RelativeLayout>
 {
     private AdView _adView;
     private RelativeLayout _frame;
+    private LayoutListener _layoutListener;
     private string adUnitId = string.Empty;
     private Microsoft.Maui.Graphics.Rect pastFrame = Microsoft.Maui.Graphics.Rect.Zero;
 
@@ -36,7 +37,7 @@ public class AdViewHandler : ViewHandler<AdControlView, RelativeLayout>
         adLayout.AddView(_adView);
 
         //Evitar cargar el anuncio en el constructor, dará errores
-        adLayout.ViewTreeObserver.AddOnGlobalLayoutListener(new LayoutListener(
+        adLayout.ViewTreeObserver.AddOnGlobalLayoutListener(_layoutListener = new LayoutListener(
             () => {
                 // The size has to be set before the first LoadAd, since it is taken from the
                 // laid-out width of _frame.
@@ -143,6 +144,8 @@ public class AdViewHandler : ViewHandler<AdControlView, RelativeLayout>
 
     protected override void DisconnectHandler(RelativeLayout platformView)
     {
+        platformView.ViewTreeObserver?.RemoveOnGlobalLayoutListener(_layoutListener);
+        _adView?.Destroy();
         base.DisconnectHandler(platformView);
     }
 
