@@ -70,10 +70,10 @@ namespace Antenas.Forms.Views
             scan.Subscribe(async e => await RefrescarAntenas(e.cts.Token));
 
             searchobs = Observable.FromEventPattern<TextChangedEventArgs>(searchBar, nameof(searchBar.TextChanged));
-            var throttled2 = Observable.Throttle(searchobs, TimeSpan.FromSeconds(0.5));
+            var throttledSearch = Observable.Throttle(searchobs, TimeSpan.FromSeconds(0.5));
             // Same 0.5 s quiet period for typing; the filter runs on the bar's current text, not
             // the event's, and is skipped until OnAppearing has set the view model.
-            throttled2.Subscribe(async e =>
+            throttledSearch.Subscribe(async e =>
             {
                 if (_vm is null)
                 {
@@ -174,9 +174,7 @@ namespace Antenas.Forms.Views
                     // s, and this only happens once.
                     if (searchBar?.InputTransparent ?? false)
                     {
-                        var searchCallOut = searchBar.Height;
-
-                        await searchBar.TranslateTo(0, -searchCallOut, 0);
+                        await searchBar.TranslateTo(0, -searchBar.Height, 0);
                         searchBar.InputTransparent = false;
                         searchBar.Opacity = 1;
                         await searchBar.TranslateTo(0, 0, 1500, Easing.SinInOut);
@@ -323,7 +321,6 @@ namespace Antenas.Forms.Views
         public async Task CargarIconoAntena()
         {
             using var s = await FileSystem.OpenAppPackageFileAsync("antena_xx.png");
-            using var sr = new StreamReader(s);
 
             iconoAntena = SKBitmap.Decode(s);
             logoInfo = new SKImageInfo((int)iconoAntenaWidth, (int)iconoAntenaHeight)
@@ -343,7 +340,7 @@ namespace Antenas.Forms.Views
         /// Returns null when the map or view model is not ready, the centre equals the last one
         /// (unless forced), the load gives nothing, or the token was cancelled.
         /// </summary>
-        private async Task<IList<Antena>?> ProcesarMapCenterChanged(CancellationToken s, bool force = false)
+        private async Task<IList<Antena>?> ProcesarMapCenterChanged(CancellationToken token, bool force = false)
         {
             if (Mapa.Map?.Navigator?.Viewport is null || _vm is null) { return null; }
 
@@ -367,9 +364,9 @@ namespace Antenas.Forms.Views
 
             var rect = Mapa.Map.Navigator.Viewport.ToExtent().ToLLRect();
 
-            List<Antena>? c = (await _vm.LoadAntenasBbox(center, rect, s))?.ToList();
+            List<Antena>? antenas = (await _vm.LoadAntenasBbox(center, rect, token))?.ToList();
 
-            if(c is null || s.IsCancellationRequested)
+            if(antenas is null || token.IsCancellationRequested)
             {
                 return null;
             }
@@ -378,13 +375,13 @@ namespace Antenas.Forms.Views
             {
                 // Distances are measured from the GPS position, not the map centre, and stored as
                 // whole metres; e.g. 1.2345 km gives 1234.
-                foreach (var a in c)
+                foreach (var a in antenas)
                 {
                     var d = Location.CalculateDistance(_vm.CentroGps.lat, _vm.CentroGps.lng, a.Location.lat, a.Location.lng, DistanceUnits.Kilometers);
                     a.Distancia = (int)(d * 1000);
                 }
             }
-            return c;
+            return antenas;
         }
 
         public void LlenarMapa(IList<Antena> antenas)
