@@ -138,11 +138,11 @@ public class DataService: IDataService, Prism.Navigation.IInitialize
                 {
                     var response = await retryPolicy.ExecuteAsync(() => _client.MccmncAsync(null));
 
-                    IReadOnlyList<MccMnc>? signals = response.Value;
+                    IReadOnlyList<MccMnc>? mccMnc = response.Value;
 
-                    if (signals != null && signals.Count > 0)
+                    if (mccMnc != null && mccMnc.Count > 0)
                     {
-                        _mccMnc = signals;
+                        _mccMnc = mccMnc;
                         Barrel.Current.Add(KEY_MCCMNC, _mccMnc, Constantes.DURACION_CACHE, DataServiceSourceGenerationContext.Default.IReadOnlyListMccMnc);
                     }
                 }
@@ -288,7 +288,7 @@ public class DataService: IDataService, Prism.Navigation.IInitialize
                         // total counts the same non-empty Logo entries that advance cnt, so it is
                         // at least 1 here. The reported fraction runs from 1/total up to exactly
                         // 1.
-                        progreso?.Invoke((float)cnt / (float)total);
+                        progreso?.Invoke((float)cnt / total);
                     }
                 }
             }   
@@ -312,11 +312,9 @@ public class DataService: IDataService, Prism.Navigation.IInitialize
     {
         // Refresh never throws. Logos are still attempted after a failed load, using whatever
         // MccMnc list is already in memory.
-        var task = Inicializar(null, ignorarCache);
-
         try
         {
-            await task;
+            await Inicializar(null, ignorarCache);
         }
         catch (Exception e)
         {
