@@ -27,7 +27,7 @@ public static class MapExtensions
     }
 
     /// <summary>
-    /// Same rule as the map's callouts: miles with one decimal for the imperial system, else metres below 1000 and kilometres above.
+    /// Distance text of the map's callouts and the antenna list: miles with one decimal for the imperial system, else metres below 1000 and kilometres above.
     /// </summary>
     public static string ToTextoDistancia(this int metros, int sistema) => sistema switch
     {

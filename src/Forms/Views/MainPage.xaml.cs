@@ -423,11 +423,7 @@ namespace Antenas.Forms.Views
                 p.Callout.Title = a.Titulo ?? string.Empty;
                 // System 1 shows miles with one decimal (3218 m gives 2.0 mi); anything else shows
                 // metres below 1000 and kilometres above (1500 gives 1.5 km).
-                string dist = sistema switch
-                {
-                    1 => $"{(a.Distancia / 1609.344D):F1} mi",
-                    _ => a.Distancia < 1000 ? $"{a.Distancia} m" : $"{(a.Distancia / 1000D):F1} km"
-                };
+                string dist = a.Distancia.ToTextoDistancia(sistema);
 
                 p.Callout.Subtitle = a.Descripcion + Environment.NewLine + dist;
                 p.Callout.Type = CalloutType.Detail;
